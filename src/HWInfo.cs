@@ -391,9 +391,7 @@ namespace BelneVel.HWInfoPlugIn
 			doc.XmlResolver = null;
 			try
 			{
-				string file = this.GetType().Assembly.CodeBase;
-				int tmp = file.IndexOf (@"///");
-				file = file.Substring (tmp + 3);
+				string file = new Uri(this.GetType().Assembly.CodeBase).LocalPath;
 				string configFile = Path.GetDirectoryName (file) + @"\HwInfo.xml";
 
 				doc.Load(configFile);

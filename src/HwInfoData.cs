@@ -27,9 +27,8 @@ namespace BelneVel.HWInfoPlugIn
 		{
 			get
 			{
-				// CollectionBase.List returns the inner list, not a HwInfoData, so this cast
-				// throws. The resulting exceptions are absorbed by the callers' catch blocks.
-				return (HwInfoData) this.List;
+				// The children are this collection itself (Add, Remove and the indexer).
+				return this;
 			}
 		}
 		public HwInfoItemCollection Items

@@ -52,6 +52,11 @@ namespace BelneVel.HWInfoPlugIn
 			/// WMI Scan failed
 			/// </summary>
 			HwiWmiErr = 3,
+			/// <summary>
+			/// Configuration file not read
+			/// Variable1: error
+			/// </summary>
+			HwiCfgErr = 4,
 		}
 		/// <summary>
 		/// Defining the Softkeys of this plug in
@@ -399,6 +404,7 @@ namespace BelneVel.HWInfoPlugIn
 			catch (Exception exp)
 			{
 				// Both early returns leave the timer untouched and the tree empty.
+				SendInfo(Messages.HwiCfgErr, exp.Message);
 				Cursor.Current = Cursors.Default;
 				return;
 			}
@@ -570,7 +576,9 @@ namespace BelneVel.HWInfoPlugIn
 									}
 
 									Instance++;
+									MBO.Dispose();
 								}
+								colInstances.Dispose();
 
 								node.ImageIndex				= aWMI.IconIndex;
 								node.SelectedImageIndex			= aWMI.SelectedIconIndex;
@@ -693,8 +701,6 @@ namespace BelneVel.HWInfoPlugIn
 			try
 			{
 				roots.Save(exportFileName);
-				// HwInfoData.Save swallows its own errors, so this success message also appears
-				// when writing fails.
 				SendInfo(Messages.HwiExpMsg, exportFileName);
 			}
 			catch (Exception ex)
@@ -744,6 +750,7 @@ namespace BelneVel.HWInfoPlugIn
 				{
 					service.ExecuteCommand(150);
 				}
+				service.Dispose();
 			}
 
 			// Gives the provider service time to rebuild its data before FillTree queries it

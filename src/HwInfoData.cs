@@ -190,8 +190,8 @@ namespace BelneVel.HWInfoPlugIn
 		}
 
 		/// <summary>
-		/// Writes a UTF-8 XML file with root ArrayOfHWInfoProperties. Every error is swallowed, so
-		/// callers get no failure signal.
+		/// Writes a UTF-8 XML file with root ArrayOfHWInfoProperties. An error while building or
+		/// writing the document is passed on to the caller.
 		/// </summary>
 		public void Save (string fileName)
 		{
@@ -208,6 +208,7 @@ namespace BelneVel.HWInfoPlugIn
 			}
 			catch (Exception exp)
 			{
+				throw;
 			}
 		}
 		#endregion

@@ -229,7 +229,7 @@ namespace BelneVel.HWInfoPlugIn
 				{
 					// Uses the first value of the property named by OrderBy, or the group name
 					// when there is none.
-					if (prop.Entry.Name == orderBy) return prop.Entry.ValueList[0].ToString();
+					if (prop.Entry.Name == orderBy && prop.Entry.ValueList.Count > 0) return prop.Entry.ValueList[0].ToString();
 				}
 				return name;
 			}

@@ -31,12 +31,12 @@ namespace BelneVel.HWInfoPlugIn
 			instanceIdx = parInstanceIdx;
 			if (!parPropertyData.IsArray)
 			{
-				propEntry.Add(parPropertyData.Value.ToString());
+				propEntry.Add(parPropertyData.Value == null ? null : parPropertyData.Value.ToString());
 			}
 			else 
 			{
 				// A null array becomes the single value "(null)".
-				if (parPropertyData.Value == DBNull.Value) 
+				if (parPropertyData.Value == null) 
 				{
 					propEntry.Add("(null)");
 					return;

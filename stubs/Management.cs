@@ -85,7 +85,7 @@ namespace System.Management
 		}
 	}
 
-	public class ManagementObjectCollection : IEnumerable
+	public class ManagementObjectCollection : IEnumerable, IDisposable
 	{
 		private List<ManagementBaseObject> instances;
 
@@ -98,9 +98,16 @@ namespace System.Management
 		{
 			return instances.GetEnumerator();
 		}
+
+		/// <summary>
+		/// The instances are read from the file and hold nothing to release.
+		/// </summary>
+		public void Dispose()
+		{
+		}
 	}
 
-	public class ManagementBaseObject
+	public class ManagementBaseObject : ComponentModel.Component
 	{
 		private List<PropertyData> properties = new List<PropertyData>();
 
@@ -127,7 +134,7 @@ namespace System.Management
 
 			if (parProperty.GetAttribute("Null") == "true")
 			{
-				Value = IsArray ? DBNull.Value : null;
+				Value = null;
 			}
 			else if (!IsArray)
 			{

@@ -7,7 +7,7 @@ using System.Xml;
 
 namespace System.ServiceProcess
 {
-	public class ServiceController
+	public class ServiceController : ComponentModel.Component
 	{
 		private ServiceController(string parDisplayName)
 		{

@@ -123,7 +123,7 @@ namespace BelneVel.HWInfoPlugIn.Tests
 
 			tree.SelectedNode = tree.Nodes[1].Nodes[3];
 			Assert.Equal("Ethernet", grid.CaptionText);
-			Assert.Equal(new[] { "Description=Ethernet", "IPAddress=192.0.2.10; fe80::10", "DNSDomainSuffixSearchOrder=(null)", "DNSHostName=?" }, GridRows());
+			Assert.Equal(new[] { "Description=Ethernet", "IPAddress=192.0.2.10; fe80::10", "DNSDomainSuffixSearchOrder=(null)", "DNSHostName=(null)" }, GridRows());
 
 			tree.SelectedNode = tree.Nodes[0].Nodes[0];
 			Assert.Equal(new[] { "Name=DemoCabinet", "LEDStatus=16", "MacAddress=0; 48", "SerialNumber=?" }, GridRows());
@@ -149,6 +149,19 @@ namespace BelneVel.HWInfoPlugIn.Tests
 			Assert.Equal("0; 48", controlHardware.SelectSingleNode("Values[Name='MacAddress']/Value").InnerText);
 			Assert.NotNull(export.SelectSingleNode("/ArrayOfHWInfoProperties/Property[@Name='Control PC']/Property[@Name='System SSD']/Property[@Name='C:']"));
 			Assert.Contains(Model.Current.Messages, message => message.Key == "HwiExpMsg" && message.Text == "Hardware info exported to " + exportFile);
+
+			// A folder in the file's place cannot be written: the export tells so.
+			File.Delete(exportFile);
+			Directory.CreateDirectory(exportFile);
+			try
+			{
+				plugIn.ExecuteCommand((short)HWInfo.SK.SelectExport);
+			}
+			finally
+			{
+				Directory.Delete(exportFile);
+			}
+			Assert.Contains(Model.Current.Messages, message => message.Key == "HwiExpErr");
 		}
 
 		[Fact]

@@ -274,10 +274,10 @@ namespace BelneVel.HWInfoPlugIn
 
 			switch ((LEDstatusCodes)ledValue)
 			{
-				case	LEDstatusCodes.LEDgreen: returnVal = 16; break;
-				case  LEDstatusCodes.LEDyellow: returnVal = 18; break;
-				case  LEDstatusCodes.LEDred: returnVal = 20; break;
-				default : returnVal = 14; break;
+				case	LEDstatusCodes.LEDgreen: returnVal = (int)HWIconIndex.LEDgreen; break;
+				case  LEDstatusCodes.LEDyellow: returnVal = (int)HWIconIndex.LEDyellow; break;
+				case  LEDstatusCodes.LEDred: returnVal = (int)HWIconIndex.LEDred; break;
+				default : returnVal = (int)HWIconIndex.LEDgray; break;
 			}
 			return returnVal;
 

@@ -556,22 +556,21 @@ namespace BelneVel.HWInfoPlugIn
 						{
 							//Get the auto refresh nodes (set Icon and Text, don't return the values)
 							ManagementObjectCollection colInstances = GetClassInstances(wmiProperties.NameSpace, wmiProperties.Name);
-							WMIProperties aWMI = wmiProperties;
 
 							// update
-							if (aWMI != null) 
+							if (wmiProperties != null) 
 							{
 								int Instance = 1;
 								foreach (ManagementBaseObject MBO in colInstances)
 								{
 									// update the values for all values in the list
-									foreach (WMIProperty wmiItem in aWMI)
+									foreach (WMIProperty wmiItem in wmiProperties)
 									{
 										// Entries are matched to WMI instances by the 1-based
 										// position stored when the tree was built.
 										if (wmiItem.InstanceIdx == Instance)
 										{
-											FillPropertyList(wmiItem.Entry.Name, MBO, wmiItem.InstanceIdx, aWMI);
+											FillPropertyList(wmiItem.Entry.Name, MBO, wmiItem.InstanceIdx, wmiProperties);
 										}
 									}
 
@@ -580,9 +579,9 @@ namespace BelneVel.HWInfoPlugIn
 								}
 								colInstances.Dispose();
 
-								node.ImageIndex				= aWMI.IconIndex;
-								node.SelectedImageIndex			= aWMI.SelectedIconIndex;
-								node.Text							= aWMI.TagName;
+								node.ImageIndex				= wmiProperties.IconIndex;
+								node.SelectedImageIndex			= wmiProperties.SelectedIconIndex;
+								node.Text							= wmiProperties.TagName;
 							}
 						}
 						catch (Exception ex)
@@ -651,7 +650,6 @@ namespace BelneVel.HWInfoPlugIn
 					{
 						string Text = String.Empty;
 
-						string lastText = Text;
 						if (wmiItem.Entry.ValueList == null)
 							Text += "(null)";
 						else if (wmiItem.Entry.ValueList.Count == 0)
@@ -660,10 +658,9 @@ namespace BelneVel.HWInfoPlugIn
 						{
 							foreach (string item in wmiItem.Entry.ValueList)
 							{
-								// Text is compared with its empty start value, so a separator goes
-								// in before every value but the first. An empty first value also
-								// suppresses the next separator.
-								if (Text != lastText)
+								// A separator goes in before every value but the first. An empty
+								// first value also suppresses the next separator.
+								if (Text != String.Empty)
 									Text += "; ";
 								Text += item;
 							}
@@ -988,9 +985,7 @@ namespace BelneVel.HWInfoPlugIn
 			if (krcModel == null)
 				return strDBKey;
 
-			string returnString = krcModel.Language.GetLanguageString("HwInfo", strDBKey);
-
-			return returnString;
+			return krcModel.Language.GetLanguageString("HwInfo", strDBKey);
 		}
 		private String GetLanguageString(string strDBKey, string DBParam)
 		{
@@ -1001,9 +996,7 @@ namespace BelneVel.HWInfoPlugIn
 			if (krcModel == null)
 				return strDBKey;
 
-			string returnString = krcModel.Language.GetLanguageString("HwInfo", strDBKey, DBParams);
-
-			return returnString;
+			return krcModel.Language.GetLanguageString("HwInfo", strDBKey, DBParams);
 		}
 		private void SendInfo(Messages id, params string[] parameter) 
 		{

@@ -264,9 +264,9 @@ namespace BelneVel.HWInfoPlugIn
 				// WMIProperties tags are passed over, and the position still counts them.
 				int ItemPos = 0;
 				// sort wmiProperties by the sort key
-				foreach (TreeNode k in treeNodes)
+				foreach (TreeNode sibling in treeNodes)
 				{
-					WMIProperties propKey = k.Tag as WMIProperties;
+					WMIProperties propKey = sibling.Tag as WMIProperties;
 					if (propKey != null)
 					{
 						if (String.Compare(propKey.OrderValue, newWmiProperties.OrderValue) > 0 )
@@ -410,21 +410,21 @@ namespace BelneVel.HWInfoPlugIn
 			}
 
 			// We convert the configuration data to a binary tree and display it
-			XmlNode _nodes = doc.SelectSingleNode("HwInfo");
-			if (_nodes == null)
+			XmlNode rootNode = doc.SelectSingleNode("HwInfo");
+			if (rootNode == null)
 			{
 				Cursor.Current = Cursors.Default;
 				return;
 			}
 
 			// first scan the configured HW type
-			foreach (XmlElement item0 in _nodes)
+			foreach (XmlElement typeNode in rootNode)
 			{
 				// Only the first child element named after the hardware type is scanned. An
 				// unmatched type yields an empty tree.
-				if (item0.Name == HWType)
+				if (typeNode.Name == HWType)
 				{
-					ScanXmlClasses(item0.ChildNodes, InfoTree.Nodes);
+					ScanXmlClasses(typeNode.ChildNodes, InfoTree.Nodes);
 					break;
 				}
 			}
@@ -508,9 +508,9 @@ namespace BelneVel.HWInfoPlugIn
 			// 5000.
 			if (nodes != null)
 			{
-				foreach (TreeNode i in nodes)
+				foreach (TreeNode node in nodes)
 				{
-					WMIProperties wmiProperties = i.Tag as WMIProperties;
+					WMIProperties wmiProperties = node.Tag as WMIProperties;
 					if (wmiProperties != null)
 					{
 						if (wmiProperties.AutoRefreshMS != 0)
@@ -524,7 +524,7 @@ namespace BelneVel.HWInfoPlugIn
 						}
 					}
 					
-					lowerLimit = GetMinimumTimerFrequency(i.Nodes, lowerLimit);
+					lowerLimit = GetMinimumTimerFrequency(node.Nodes, lowerLimit);
 				}
 			}
 			return lowerLimit;
@@ -738,8 +738,8 @@ namespace BelneVel.HWInfoPlugIn
 
 		private void ExecuteServiceCommand()
 		{
-			ServiceController[] serves = ServiceController.GetServices();
-			foreach (ServiceController service in serves)
+			ServiceController[] services = ServiceController.GetServices();
+			foreach (ServiceController service in services)
 			{
 				// Matched by display name. Every service with that name receives custom command
 				// 150.

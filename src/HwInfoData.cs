@@ -173,14 +173,14 @@ namespace BelneVel.HWInfoPlugIn
 			XmlElement XMLproperty;
 			if (data.Nodes.Count > 0)
 			{
-				foreach (HwInfoData roots in data.Nodes)
+				foreach (HwInfoData child in data.Nodes)
 				{
 					try
 					{
 						XMLproperty = XMLdoc.CreateElement("Property");
-						XMLproperty.SetAttribute("Name", roots.nodeName);
+						XMLproperty.SetAttribute("Name", child.nodeName);
 						node.AppendChild (XMLproperty);
-						this.BuildXML(roots, XMLdoc, XMLproperty);
+						this.BuildXML(child, XMLdoc, XMLproperty);
 					}
 					catch (Exception exp)
 					{
